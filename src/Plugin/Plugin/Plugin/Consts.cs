@@ -1,0 +1,21 @@
+namespace Plugin
+{
+    public static class Consts
+    {
+        public const int PluginLicenseModuleId = 21016318;
+
+        public const string SentryDsn = "<SENTRY_DSN>";
+
+        public const string ElkUrl = "https://logs.example";
+
+        public const string ReleaseVersion = "2.14.0";
+
+        public const string ReleaseType = "official";
+        
+        public const string ProjectName = "iiko-sailplay";
+
+        public const string SourceName = "plugin";
+
+        public const string PluginName = "SailPlayPlugin";
+    }
+}
