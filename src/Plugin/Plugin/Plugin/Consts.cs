@@ -4,9 +4,9 @@ namespace Plugin
     {
         public const int PluginLicenseModuleId = 21016318;
 
-        public const string SentryDsn = "<SENTRY_DSN>";
+        public static string SentryDsn => System.Environment.GetEnvironmentVariable("SENTRY_DSN") ?? "<SENTRY_DSN>";
 
-        public const string ElkUrl = "https://logs.example";
+        public static string ElkUrl => System.Environment.GetEnvironmentVariable("ELK_URL") ?? "https://logs.example";
 
         public const string ReleaseVersion = "2.14.0";
 
